@@ -361,8 +361,10 @@ public class AircraftController : MonoBehaviour
         }
 
 
-        // The flag clears only once every listed button is released.
+        // A held button acts once. The flag clears only once every listed button is released.
         if ((Input.GetButton("JoyButtonA") == false) && (Input.GetButton("JoyButtonB") == false) && (Input.GetButton("JoyButtonX") == false) && (Input.GetButton("JoyButtonY") == false) && (Input.GetButton("JoyButton4") == false) && (Input.GetButton("JoyButton5") == false) && (Input.GetButton("JoyButton8") == false) && (Input.GetButton("JoyButton9") == false))
             { joyButtonPressed = false; }
+        else
+            { joyButtonPressed = true; }
 	}
 }
