@@ -20,22 +20,24 @@ public class Scene
     public MenuPanelController MenuPanelController;
     public Text BuildDateText;
     public int Steps;
-    List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+    HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 
     public Scene()
     {
         Input.ReleaseAll();
+        // A new scene replaces the last one's behaviours.
+        MonoBehaviour.All.Clear();
         // The glider heads +z, in line to fly into thermal 0: its centre is 100 ahead, 60 across
         // and 120 high.
         Glider.transform.position = new Vector3(0, 60, 0);
         Glider.AddComponent<Rigidbody>();
-        AircraftController = Add<AircraftController>(Glider);
+        AircraftController = Glider.AddComponent<AircraftController>();
         AircraftController.TrailR_L = Glider.AddComponent<TrailRenderer>();
         AircraftController.TrailR_R = Glider.AddComponent<TrailRenderer>();
         GameObject thermal = new GameObject();
         thermal.transform.position = new Vector3(0, 100, 100);
         thermal.transform.localScale = new Vector3(60, 120, 60);
-        BartController = Add<BartController>(thermal);
+        BartController = thermal.AddComponent<BartController>();
         // Every other object and UI element of the two scripts is a fresh one.
         foreach (Component script in new Component[] { AircraftController, BartController })
         {
@@ -60,39 +62,33 @@ public class Scene
         BartController.WindMaxSlider.value = 2;
 
         AircraftController.BartController = BartController;
-        AircraftController.persistentMemoryController = persistentMemoryController = Add<persistentMemoryController>(new GameObject());
-        AircraftController.VariometerController = VariometerController = Add<VariometerController>(new GameObject());
+        AircraftController.persistentMemoryController = persistentMemoryController = new GameObject().AddComponent<persistentMemoryController>();
+        AircraftController.VariometerController = VariometerController = new GameObject().AddComponent<VariometerController>();
         VariometerController.AudioSource = VariometerController.gameObject.AddComponent<AudioSource>();
-        AircraftController.MenuPanelController = MenuPanelController = Add<MenuPanelController>(AircraftController.Menu);
+        AircraftController.MenuPanelController = MenuPanelController = AircraftController.Menu.AddComponent<MenuPanelController>();
         MenuPanelController.AircraftController = AircraftController;
 
-        BalloonController = Add<BalloonController>(new GameObject());
+        BalloonController = new GameObject().AddComponent<BalloonController>();
         BalloonController.balloonMaterial = new Material();
         BalloonController.BartController = BartController;
         BalloonController.AircraftController = AircraftController;
-        CameraController = Add<CameraController>(new GameObject());
+        CameraController = new GameObject().AddComponent<CameraController>();
         CameraController.transform.position = new Vector3(0, 40, -60);
         CameraController.objectToFollow = Glider;
-        FlagController = Add<FlagController>(new GameObject());
+        FlagController = new GameObject().AddComponent<FlagController>();
         FlagController.BartController = BartController;
-        BuildDateController buildDate = Add<BuildDateController>(new GameObject());
-        buildDate.BuildDateAutomatic = Add<BuildDateAutomatic>(buildDate.gameObject);
+        BuildDateController buildDate = new GameObject().AddComponent<BuildDateController>();
+        buildDate.BuildDateAutomatic = buildDate.gameObject.AddComponent<BuildDateAutomatic>();
         buildDate.buildDateText = BuildDateText = new GameObject().AddComponent<Text>();
     }
 
-    T Add<T>(GameObject owner) where T : MonoBehaviour
-    {
-        T behaviour = owner.AddComponent<T>();
-        behaviours.Add(behaviour);
-        return behaviour;
-    }
-
-    // The engine calls these private methods by name, on active objects only.
+    // The engine calls these private methods by name, on every enabled behaviour of an active object,
+    // clones included. Start runs once for each, on the first call that finds it there.
     void Call(string method)
     {
-        foreach (MonoBehaviour behaviour in behaviours)
+        foreach (MonoBehaviour behaviour in MonoBehaviour.All.ToArray())
         {
-            if (behaviour.gameObject.activeInHierarchy)
+            if (behaviour.enabled && behaviour.gameObject.activeInHierarchy && (method != "Start" || started.Add(behaviour)))
             {
                 behaviour.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(behaviour, null);
             }
@@ -106,6 +102,7 @@ public class Scene
 
     public void Step()
     {
+        Call("Start");
         Call("FixedUpdate");
         Physics.Step(Time.deltaTime);
         Call("Update");

@@ -210,6 +210,8 @@ public class BartController : MonoBehaviour
                 for (int j = 0; j < MAX_NUM_DISKS; j++)
                 {
                     Thermals[i].DiskContainer.DiskObjects[j] = Instantiate(this.gameObject);
+                    // The clone's copy of this script stays off, so its Start does not hide the disk.
+                    Thermals[i].DiskContainer.DiskObjects[j].GetComponent<BartController>().enabled = false;
                     Thermals[i].DiskContainer.DiskObjects[j].SetActive(false);
                 }
             }
@@ -264,8 +266,8 @@ public class BartController : MonoBehaviour
                 if ((Dist > Radius) && (Dist < (Radius * 1.3f)))
                 {
                     // Outside the radius, out to 1.3 R, a ring term applies instead, lowest (-2)
-                    // at 1.15 R.
-                    HereRelative = 2 * (-1 + Mathf.Abs(Dist - Radius * 1.15f));
+                    // at 1.15 R and 0 at both ends.
+                    HereRelative = 2 * (-1 + Mathf.Abs(Dist - Radius * 1.15f) / (Radius * 0.15f));
                 }
 
                 if (i == (NUM_DISKS - 1))

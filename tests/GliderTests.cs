@@ -37,6 +37,9 @@ public class GliderTests
         Assert.True(scene.AircraftController.Menu.activeInHierarchy);
         Assert.Equal(start, scene.Glider.transform.position);
         Assert.Equal(new[] { true, false, false }, scene.BartController.Thermals.Take(3).Select(thermal => thermal.Active));
+        // The template hides itself; the disks cloned from it stay shown.
+        Assert.False(scene.BartController.gameObject.activeInHierarchy);
+        Assert.Equal(6, scene.BartController.Thermals[0].DiskContainer.DiskObjects.Count(disk => disk.activeInHierarchy));
         Assert.Equal(1, scene.persistentMemoryController.RecordMode);
         Assert.Equal("2020-07-11", scene.BuildDateText.text);
     }
@@ -97,7 +100,7 @@ public class GliderTests
         Scene scene = Started("set WindMaxSlider 0");
         AircraftController aircraft = scene.AircraftController;
         Run(scene, "click Continue", "step 500");
-        Assert.True(scene.Glider.transform.position.y > 90);
+        Assert.True(scene.Glider.transform.position.y > 70);
         Assert.True(aircraft.VerticalSpeed > 1);
         Assert.Equal(aircraft.VerticalSpeed.ToString("0.0"), aircraft.VariometerText.text);
         Assert.Equal(aircraft.VerticalSpeed, aircraft.VariometerSlider.value);
@@ -284,6 +287,7 @@ public class GliderTests
         Assert.Equal(0.8f * full, thermals.getLift(centre), 1e-3f);
         Assert.Equal(0.5f * full, thermals.getLift(centre + new Vector3(radius / 2, 0, 0)), 1e-3f);
         Assert.Equal(-2f, thermals.getLift(centre + new Vector3(0, 0, radius * 1.15f)), 1e-3f);
+        Assert.Equal(-2f / 3, thermals.getLift(centre + new Vector3(radius * 1.05f, 0, 0)), 1e-3f);
         Assert.Equal(0f, thermals.getLift(centre + new Vector3(radius * 1.35f, 0, 0)));
         // The top disk gives half at its centre height and nothing at its upper edge.
         Transform top = stack.DiskObjects[5].transform;

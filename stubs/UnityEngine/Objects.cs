@@ -24,6 +24,9 @@ namespace UnityEngine
 
     public class MonoBehaviour : Component
     {
+        // Every behaviour made since the host last cleared it, clones included, for the host's loop.
+        public static readonly List<MonoBehaviour> All = new List<MonoBehaviour>();
+        public bool enabled = true;
     }
 
     public enum PrimitiveType
@@ -74,6 +77,10 @@ namespace UnityEngine
         {
             component.gameObject = this;
             components.Add(component);
+            if (component is MonoBehaviour behaviour)
+            {
+                MonoBehaviour.All.Add(behaviour);
+            }
             if (component is Rigidbody body)
             {
                 Physics.Bodies.Add(body);
