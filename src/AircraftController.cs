@@ -276,11 +276,11 @@ public class AircraftController : MonoBehaviour
             // Speed above 10 lowers Pitch (nose up), trading speed for height. The cosine term
             // nudges the nose down most when level.
             Pitch -= (AirSpeed - 10) * 0.05f;
-            Pitch += (Mathf.Cos(Pitch * 0.017453292f)) * 0.05f;
+            Pitch += (Mathf.Cos(Pitch * Mathf.Deg2Rad)) * 0.05f;
             // Drag 0.0001 v² per step, e.g. 0.01 at speed 10. A vertical dive gains 0.2 per step,
             // and speed is capped at 30.
             AirSpeed -= AirSpeed * AirSpeed * 0.0001f;
-            AirSpeed += Mathf.Sin(Pitch * 0.017453292f) * 0.2f ;
+            AirSpeed += Mathf.Sin(Pitch * Mathf.Deg2Rad) * 0.2f ;
             if (AirSpeed > 30) { AirSpeed = 30; }
 
             AeroForceP1 = transform.position + 0.5f * transform.right;
@@ -295,14 +295,14 @@ public class AircraftController : MonoBehaviour
 
             Lift = BartController.getLift(transform.position);
             // Sink grows with bank, e.g. 60 degrees adds 3 × 0.5 = 1.5. Rudder adds 0.5 per unit.
-            RollHelp = 0.1f + 3f * (1.0f - Mathf.Cos(Roll * 0.017453292f));
+            RollHelp = 0.1f + 3f * (1.0f - Mathf.Cos(Roll * Mathf.Deg2Rad));
             RollHelp += 0.5f * Mathf.Abs(Rudder);
 
             Aeroforce = new Vector3(0, Lift - RollHelp, 0);
             Yaw += Rudder;
             // Banking turns the heading by 2.5 × sin(2 × roll) per step, strongest at 45 degrees
             // and zero at 90.
-            Yaw -= AileronSensitivity * Mathf.Sin(2 * Roll * 0.017453292f);
+            Yaw -= AileronSensitivity * Mathf.Sin(2 * Roll * Mathf.Deg2Rad);
             transform.rotation = Quaternion.Euler(Pitch, Yaw, Roll);
             // Velocity is overwritten rather than driven by forces. It is forward airspeed plus
             // vertical lift minus sink plus wind.

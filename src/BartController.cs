@@ -36,7 +36,7 @@ public class BartController : MonoBehaviour
     };
 
     public float top;
-    public BartType[] Thermals = new BartType[10];
+    public BartType[] Thermals = new BartType[MAX_NUM_THERMALS];
     public const int MAX_NUM_THERMALS = 10;
     public const int MAX_NUM_DISKS = 10;
     public Vector3 DebugVector;

@@ -40,7 +40,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        internal const float Deg2Rad = MathF.PI / 180f;
+        public const float Deg2Rad = MathF.PI / 180f;
         internal const float Rad2Deg = 180f / MathF.PI;
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
