@@ -253,13 +253,10 @@ public class AircraftController : MonoBehaviour
 
             }
         }
-        if (true)
-		{
-            // The aileron test slider shows this step's raw input, not the accumulated aileron.
-            SliderAileronTest.value = AileronRaw;
-            SliderElevatorTest.value = Controls.x;
-            SliderRudderTest.value = Controls.y;
-        }
+        // The aileron test slider shows this step's raw input, not the accumulated aileron.
+        SliderAileronTest.value = AileronRaw;
+        SliderElevatorTest.value = Controls.x;
+        SliderRudderTest.value = Controls.y;
         Aileron = Controls.z;
         Elevator = Controls.x;
         Rudder = Controls.y;

@@ -204,7 +204,7 @@ public class BartController : MonoBehaviour
             {
                 Thermals[i].Active = false;
                 Thermals[i].MaxLift = 6;
-                Thermals[i].Bird = Instantiate(BirdTemplate) as GameObject;
+                Thermals[i].Bird = Instantiate(BirdTemplate);
                 Thermals[i].DiskContainer.DiskObjects = new GameObject[MAX_NUM_DISKS];
                 Thermals[i].DiskContainer.LiftByDisk = new float[MAX_NUM_DISKS];
                 for (int j = 0; j < MAX_NUM_DISKS; j++)

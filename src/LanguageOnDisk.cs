@@ -10,9 +10,7 @@ public class LanguageOnDisk
 	public int NumLanguage;
     public string SaveToJson()
     {
-        string JsonOutput;
-        JsonOutput = JsonUtility.ToJson(this);
-        return (JsonOutput);
+        return JsonUtility.ToJson(this);
     }
     public void CreateFromJson(string JsonInput)
     {
