@@ -57,28 +57,28 @@ public class BartController : MonoBehaviour
             Thermals[i].BirdAngle += Thermals[i].BirdAngleSpeed;
             // The bird circles the top disk, advancing BirdAngleSpeed degrees per call. Its
             // heading and bank follow the circling direction.
-            Vector3 BirdSpeed = Quaternion.Euler(0f, Thermals[i].BirdAngle, 0f) * Thermals[i].Bart2Bird;
-            Thermals[i].Bird.transform.position = Thermals[i].DiskContainer.DiskObjects[NUM_DISKS - 1].transform.position + BirdSpeed;
-            float Angle2, Angle3;
+            Vector3 BirdOffset = Quaternion.Euler(0f, Thermals[i].BirdAngle, 0f) * Thermals[i].Bart2Bird;
+            Thermals[i].Bird.transform.position = Thermals[i].DiskContainer.DiskObjects[NUM_DISKS - 1].transform.position + BirdOffset;
+            float HeadingOffset, Bank;
             if (Thermals[i].BirdAngleSpeed > 0)
             {
-                Angle2 = 180;
-                Angle3 = -30f;
+                HeadingOffset = 180;
+                Bank = -30f;
             }
             else
             {
-                Angle2 = 0;
-                Angle3 = 30f;
+                HeadingOffset = 0;
+                Bank = 30f;
             }
-            Thermals[i].Bird.transform.rotation = Quaternion.Euler(0, Thermals[i].BirdAngle + Angle2, Angle3);
+            Thermals[i].Bird.transform.rotation = Quaternion.Euler(0, Thermals[i].BirdAngle + HeadingOffset, Bank);
         }
     }
     void setBirdProperties(int Counter)
     {
         // The orbit radius is 0.4 of the top disk's diameter, which keeps it inside the disk edge.
-        float Diameter = Thermals[Counter].DiskContainer.DiskObjects[(NUM_DISKS - 1)].transform.localScale.x * 0.4f;
+        float OrbitRadius = Thermals[Counter].DiskContainer.DiskObjects[(NUM_DISKS - 1)].transform.localScale.x * 0.4f;
         Thermals[Counter].BirdAngle = UnityEngine.Random.Range(0f, 360f);
-        Thermals[Counter].Bart2Bird = new Vector3(Diameter, 0, 0);
+        Thermals[Counter].Bart2Bird = new Vector3(OrbitRadius, 0, 0);
         Thermals[Counter].BirdAngleSpeed = UnityEngine.Random.Range(0.8f, 1.2f);
         // The integer Range excludes 2, giving 0 or 1, so either direction has equal chance.
         if (UnityEngine.Random.Range(0, 2) > 0)
@@ -90,13 +90,13 @@ public class BartController : MonoBehaviour
 	public int setNewThermals(bool SetAll)
 	{
         float Diameter;
-        float DiameterStep;
+        float HeightStep;
         float MaxLiftHere;
         Vector3 ThermalCenter;
-        Vector3 DiskScalePerThermal;
+        Vector3 DiskScale;
         Vector3 Position;
         Vector3 WindHere;
-        Vector3 WindDirectionXZ = new Vector3(0, 0, 0);
+        Vector3 WindDriftXZ = new Vector3(0, 0, 0);
 
         // Wind speed is drawn between the two sliders. Its direction is random about the vertical.
         WindSpeed=UnityEngine.Random.Range(WindMinSlider.value, WindMaxSlider.value);
@@ -129,7 +129,7 @@ public class BartController : MonoBehaviour
                 // y the total height.
                 ThermalCenter = this.gameObject.transform.position;
                 Diameter = this.gameObject.transform.localScale.x;
-                DiameterStep = this.gameObject.transform.localScale.y;
+                HeightStep = this.gameObject.transform.localScale.y;
                 MaxLiftHere = 5;
             }
 			else
@@ -139,7 +139,7 @@ public class BartController : MonoBehaviour
 				{
                     ThermalCenter = new Vector3(UnityEngine.Random.Range(-600f, 600f), UnityEngine.Random.Range(0f, 100f), UnityEngine.Random.Range(-600f, 600f));
                     Diameter = UnityEngine.Random.Range(40f, 150f);
-                    DiameterStep = UnityEngine.Random.Range(50f, 100f);
+                    HeightStep = UnityEngine.Random.Range(50f, 100f);
                     MaxLiftHere = UnityEngine.Random.Range(2f, 6f);
                     Vector3 Distance3 = ThermalCenter - this.gameObject.transform.position;
                     Vector3 Distance2 = new Vector3(Distance3.x, 0, Distance3.z);
@@ -149,7 +149,7 @@ public class BartController : MonoBehaviour
                 } while (Distance < 0);
             }
             // The height is split evenly among the disks.
-            DiameterStep /= NUM_DISKS;
+            HeightStep /= NUM_DISKS;
             for (int j = 0; j < NUM_DISKS; j++)
             {
                 // Growth is applied before the first disk too, so base lift 5 gives 6, 7.2, 8.64
@@ -157,23 +157,23 @@ public class BartController : MonoBehaviour
                 MaxLiftHere *= 1.2f;
                 Diameter *= 1.3f;
                 Thermals[i].DiskContainer.LiftByDisk[j] = MaxLiftHere;
-                DiskScalePerThermal = new Vector3(Diameter, DiameterStep, Diameter);
-                Thermals[i].DiskContainer.DiskObjects[j].transform.localScale = DiskScalePerThermal;
+                DiskScale = new Vector3(Diameter, HeightStep, Diameter);
+                Thermals[i].DiskContainer.DiskObjects[j].transform.localScale = DiskScale;
                 // Disks sit 2 steps apart. Integer division centres them, e.g. 6 disks give
                 // offsets -3 to 2.
-                Position = new Vector3(ThermalCenter.x, ThermalCenter.y + ((j - NUM_DISKS / 2)) * 2 * DiameterStep, ThermalCenter.z);
+                Position = new Vector3(ThermalCenter.x, ThermalCenter.y + ((j - NUM_DISKS / 2)) * 2 * HeightStep, ThermalCenter.z);
                 if (j == 0)
                 {
-                    WindDirectionXZ = new Vector3(0, 0, 0);
+                    WindDriftXZ = new Vector3(0, 0, 0);
                 }
                 else
                 {
                     WindHere = 2 * getWind(Position, false);
                     // Drift accumulates upward, and each disk shifts downwind more where its lift
                     // is weaker.
-                    WindDirectionXZ += 2 * WindHere * DiameterStep / MaxLiftHere;
+                    WindDriftXZ += 2 * WindHere * HeightStep / MaxLiftHere;
                 }
-                Position += WindDirectionXZ;
+                Position += WindDriftXZ;
                 Thermals[i].DiskContainer.DiskObjects[j].transform.position = Position;
                 if ((i == 0) && (j == (NUM_DISKS - 1)))
                 {
@@ -241,10 +241,10 @@ public class BartController : MonoBehaviour
     {
         int i;
         float OutputValue = 0;
-        float Dist, Radius, HereRelative;
+        float Dist, Radius, LiftHere;
         for (i = 0; i < NUM_DISKS; i++)
         {
-            HereRelative = 0;
+            LiftHere = 0;
             // Bands of ±step around disks spaced 2 steps apart tile the column.
             if ((Where.y < (MyThermal.DiskObjects[i].transform.position.y + MyThermal.DiskObjects[i].transform.localScale.y)) && (Where.y > (MyThermal.DiskObjects[i].transform.position.y - MyThermal.DiskObjects[i].transform.localScale.y)))
             {
@@ -257,26 +257,26 @@ public class BartController : MonoBehaviour
                     float FullLift = MyThermal.LiftByDisk[i];
                     // Lift falls off linearly from the centre, capped at 80%. E.g. full 6 and
                     // radius 50: 3 at 25, capped at 4.8 within 10.
-                    HereRelative = FullLift * (1.0f - Dist / (Radius));
-                    if (HereRelative > (FullLift * 0.8f))
+                    LiftHere = FullLift * (1.0f - Dist / (Radius));
+                    if (LiftHere > (FullLift * 0.8f))
                     {
-                        HereRelative = (FullLift * 0.8f);
+                        LiftHere = (FullLift * 0.8f);
                     }
                 }
                 if ((Dist > Radius) && (Dist < (Radius * 1.3f)))
                 {
                     // Outside the radius, out to 1.3 R, a ring term applies instead, lowest (-2)
                     // at 1.15 R and 0 at both ends.
-                    HereRelative = 2 * (-1 + Mathf.Abs(Dist - Radius * 1.15f) / (Radius * 0.15f));
+                    LiftHere = 2 * (-1 + Mathf.Abs(Dist - Radius * 1.15f) / (Radius * 0.15f));
                 }
 
                 if (i == (NUM_DISKS - 1))
                 {
                     // The top disk fades from full at its lower edge, through half at its centre,
                     // to zero at its upper edge.
-                    HereRelative *= (((MyThermal.DiskObjects[i].transform.position.y - Where.y) / MyThermal.DiskObjects[i].transform.localScale.y) + 1) / 2;
+                    LiftHere *= (((MyThermal.DiskObjects[i].transform.position.y - Where.y) / MyThermal.DiskObjects[i].transform.localScale.y) + 1) / 2;
                 }
-                OutputValue += HereRelative;
+                OutputValue += LiftHere;
             }
         }
         return OutputValue;
