@@ -147,11 +147,11 @@ public class AircraftController : MonoBehaviour
     }
     void FixedUpdate()
     {
-        float Lift, Lift1, Lift2;
+        float Lift, LiftRight, LiftLeft;
         Vector3 Aeroforce;
-        Vector3 AeroForceP1;
-        Vector3 AeroForceP2;
-        float RollHelp;
+        Vector3 AeroForcePointRight;
+        Vector3 AeroForcePointLeft;
+        float Sink;
         float AileronRaw = 0;
         float ElevatorRaw = 0;
         float RudderRaw = 0;
@@ -280,22 +280,22 @@ public class AircraftController : MonoBehaviour
             AirSpeed += Mathf.Sin(Pitch * Mathf.Deg2Rad) * 0.2f ;
             if (AirSpeed > 30) { AirSpeed = 30; }
 
-            AeroForceP1 = transform.position + 0.5f * transform.right;
-            AeroForceP2 = transform.position - 0.5f * transform.right;
-            Lift1 = BartController.getLift(AeroForceP1);
-            Lift2 = BartController.getLift(AeroForceP2);
+            AeroForcePointRight = transform.position + 0.5f * transform.right;
+            AeroForcePointLeft = transform.position - 0.5f * transform.right;
+            LiftRight = BartController.getLift(AeroForcePointRight);
+            LiftLeft = BartController.getLift(AeroForcePointLeft);
             // Lift sampled 0.5 to each side. The wing in stronger lift rises, 3 degrees of target
             // roll per unit of difference.
-            RollSoll += 3 * (Lift1 - Lift2);
+            RollSoll += 3 * (LiftRight - LiftLeft);
             // Roll closes 8% of the gap to the target each step.
             Roll += (RollSoll - Roll) * 0.08f;
 
             Lift = BartController.getLift(transform.position);
             // Sink grows with bank, e.g. 60 degrees adds 3 × 0.5 = 1.5. Rudder adds 0.5 per unit.
-            RollHelp = 0.1f + 3f * (1.0f - Mathf.Cos(Roll * Mathf.Deg2Rad));
-            RollHelp += 0.5f * Mathf.Abs(Rudder);
+            Sink = 0.1f + 3f * (1.0f - Mathf.Cos(Roll * Mathf.Deg2Rad));
+            Sink += 0.5f * Mathf.Abs(Rudder);
 
-            Aeroforce = new Vector3(0, Lift - RollHelp, 0);
+            Aeroforce = new Vector3(0, Lift - Sink, 0);
             Yaw += Rudder;
             // Banking turns the heading by 2.5 × sin(2 × roll) per step, strongest at 45 degrees
             // and zero at 90.

@@ -55,15 +55,15 @@ public class BalloonController : MonoBehaviour
                 {
                     Vector3 Speed3;
                     Vector3 Speed3Up;
-                    Vector3 Speed3Forward;
+                    Vector3 Speed3Total;
                     float Lift;
                     Speed3 = BartController.getWind(balloons[i].transform.position, true);
                     // The constant 0.5 climb outside thermals means every balloon eventually
                     // reaches MaxElevation and is freed.
                     Lift = BartController.getLift(balloons[i].transform.position) + 0.5f;
                     Speed3Up = new Vector3(0, Lift, 0);
-                    Speed3Forward = Speed3 + Speed3Up;
-                    balloons[i].transform.position += Speed3Forward * Time.deltaTime;
+                    Speed3Total = Speed3 + Speed3Up;
+                    balloons[i].transform.position += Speed3Total * Time.deltaTime;
                     if (balloons[i].transform.position.y > MaxElevation)
                     {
 						balloons[i].SetActive(false);

@@ -10,15 +10,15 @@ public class BuildDateController : MonoBehaviour
     {
         if (Application.isEditor)
         {
-            string JsonFileDesc;
+            string SourceText;
             string  ToSaveDay = '"'+System.DateTime.Now.ToString("yyyy-MM-dd")+'"';
-            JsonFileDesc = "/*** THIS FILE IST GENERATED AUTOMATICALLY - DO NOT EDIT! ***/\r\n" +
+            SourceText = "/*** THIS FILE IST GENERATED AUTOMATICALLY - DO NOT EDIT! ***/\r\n" +
                 "using System.Collections;\r\nusing System.Collections.Generic;\r\nusing UnityEngine;\r\n" +
                 "public class BuildDateAutomatic : MonoBehaviour\r\n" +
                 "{\r\n    public string GetFileInfo()\r\n    {\r\n        return (" + 
                 ToSaveDay + ");\r\n    }\r\n}";
             string FileName = "Assets/BuildDateAutomatic.cs";
-            byte[] Bytes2Save = System.Text.Encoding.UTF8.GetBytes(JsonFileDesc);
+            byte[] Bytes2Save = System.Text.Encoding.UTF8.GetBytes(SourceText);
             System.IO.File.WriteAllBytes(FileName, Bytes2Save);
         }
         buildDateText.text = BuildDateAutomatic.GetFileInfo();
