@@ -241,11 +241,11 @@ public class AircraftController : MonoBehaviour
             {
                 DebugText.text = "Wiedergabe";
                 Controls = persistentMemoryController.getRecordedControls();
-                int remainingTime = persistentMemoryController.getRemainingTime();
-                ProgressSlider.value = remainingTime;
+                int playbackProgress = persistentMemoryController.getPlaybackProgress();
+                ProgressSlider.value = playbackProgress;
                 // A value of 100 or more ends playback. Continue is disabled so the finished run
                 // cannot be resumed.
-                if (remainingTime >= 100)
+                if (playbackProgress >= 100)
                 {
                     escapePressed();
                     ButtonContinue.interactable = false;

@@ -27,7 +27,7 @@ public class persistentMemoryController : MonoBehaviour
     public Vector3 getRecordedControls()
     {
         PlaybackStep++;
-        // Past the end the controls are neutral, and getRemainingTime gives 100.
+        // Past the end the controls are neutral, and getPlaybackProgress gives 100.
         if (PlaybackStep > RecordedControls.Count)
         {
             return new Vector3(0, 0, 0);
@@ -38,7 +38,7 @@ public class persistentMemoryController : MonoBehaviour
     /// How far playback has got, in percent: 100 on the step after the last recorded one, so every
     /// recorded step is flown, and at once for an empty recording.
     /// </summary>
-    public int getRemainingTime()
+    public int getPlaybackProgress()
     {
         return 100 * PlaybackStep / (RecordedControls.Count + 1);
     }

@@ -318,14 +318,14 @@ public class GliderTests
         memory.initRecorder(2);
         Assert.Equal(1f, memory.getRecordedControls().x);
         Assert.Equal(2f, memory.getRecordedControls().x);
-        Assert.True(memory.getRemainingTime() < 100);
+        Assert.True(memory.getPlaybackProgress() < 100);
         memory.getRecordedControls();
-        Assert.Equal(100, memory.getRemainingTime());
+        Assert.Equal(100, memory.getPlaybackProgress());
         // An empty recording ends at once.
         memory.initRecorder(1);
         memory.initRecorder(2);
         memory.getRecordedControls();
-        Assert.Equal(100, memory.getRemainingTime());
+        Assert.Equal(100, memory.getPlaybackProgress());
     }
 
     [Fact]
